@@ -101,7 +101,7 @@ namespace AlroLia
             InitailParameter();
         }
 
-  string connstring = String.Format("Server={0};Port={1};User Id={2};Password={3};Database={4};", "203.0.113.10", "5432", "postgres", "<DB_PASSWORD>", "iot_db_development");
+  string connstring = Environment.GetEnvironmentVariable("IOT_DB_CONNECTION") ?? String.Format("Server={0};Port={1};User Id={2};Password={3};Database={4};", "203.0.113.10", "5432", "postgres", "<DB_PASSWORD>", "iot_db_development");
         //Define an empty string sql
         string sql = null;
         NpgsqlConnection conn;

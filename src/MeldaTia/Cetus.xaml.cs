@@ -6,16 +6,12 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using AlroLia;
-using AlroLia.Dialogs;
 using Npgsql;
 using Microsoft.Win32;
-using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using MeldaTia.Properties;
-using AlroLia.UserProfile;
 
 namespace MeldaTia
 {
@@ -557,6 +553,43 @@ namespace MeldaTia
                 CBStopBits.Items.Add(portdetails);
             }
             CBStopBits.SelectedIndex = 1;
+        }
+
+        private void InitialTimer()
+        {
+            TCetus.Interval = TimeSpan.FromMilliseconds(Convert.ToInt32(SampleRate));
+        }
+
+        /// <summary>
+        /// Fills the wireless collector boxes. Each numeric box is one byte in the frame, so it
+        /// offers 0 to 255 and an item's index is its value. The reset handlers then select the
+        /// defaults, so Set works before any Read.
+        /// </summary>
+        private void InitialParameter()
+        {
+            ComboBox[] byteBoxes = { CBGPSUpload, CBGPSUpTime, CBGPSCollectInterval, CBGPSUploadMin, CBGPSMode,
+                CBGPSSilencedEnabled, CBGPSnotsendbeginatnight, CBGPSnotsendatnight, CBGPSATSStartam, CBGPSATSEndam,
+                CBGPSATSStartPM, CBGPSATSEndPM, CBGPSATSUploadCycle, CBGPSATSTimePointSShort, CBGPSATSShortReadInterval,
+                CBGPSATSEPRI, CBGPSATSLMI, CBGPSATSSMI, CBGPSGPRSUploadCircle, CBGPSGPRSUploadTime,
+                CBGPSBatteryPowerReadCircle, CBGPSExternalPowerReadCircle };
+            foreach (ComboBox box in byteBoxes)
+            {
+                for (int i = 0; i <= 255; i++)
+                {
+                    box.Items.Add(i.ToString());
+                }
+                box.SelectedIndex = 0;
+            }
+
+            foreach (string mode in new[] { "1", "2", "3" })
+            {
+                CBGPSATSMode.Items.Add(mode);
+            }
+            CBGPSATSSubMode.Items.Add("0");
+            CBGPSATSSubMode.Items.Add("1");
+
+            BReSetNewNB_Click(null, null);
+            BReSetATS_Click(null, null);
         }
 
 

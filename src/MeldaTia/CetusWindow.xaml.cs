@@ -37,7 +37,7 @@ namespace MeldaTia
             InitialParameter();
         }
 
-        string connstring = string.Format("Server={0};Port={1};User Id={2};Password={3};Database={4};", "203.0.113.10", "5432", "postgres", "<password>", "iot_db_development");
+        string connstring = System.Environment.GetEnvironmentVariable("IOT_DB_CONNECTION") ?? string.Format("Server={0};Port={1};User Id={2};Password={3};Database={4};", "203.0.113.10", "5432", "postgres", "<password>", "iot_db_development");
 
         string sql = null;
         int LoginCount = 0;

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace MeldaTia
+{
+    /// <summary>
+    /// The program starts at StartingWindow (MeldaTia/OpeningWindow.xaml).
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
