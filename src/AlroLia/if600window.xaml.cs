@@ -768,6 +768,7 @@ namespace AlroLia
                 + GARROVEX.Flow_Datalog_Settime.Minute.ToString().PadLeft(2, '0') + " : "
 
                 + GARROVEX.Flow_Datalog_Settime.Sencond.ToString().PadLeft(2, '0');
+            TBMeterTime.Text = RecordTime;
 
             string RecordTime1 = GARROVEX.Flow_Datalog_Settime.Hour.ToString().PadLeft(2, '0') + " : "
                 + GARROVEX.Flow_Datalog_Settime.Minute.ToString().PadLeft(2, '0');
