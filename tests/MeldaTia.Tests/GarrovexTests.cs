@@ -29,7 +29,6 @@ namespace MeldaTia.Tests
             values[4] = (ushort)((byte)slots[2] << 8 | (byte)slots[3]);
             values[5] = 1;
             values[6] = 1;
-            values[7] = 0x0000;
             values[8] = 1;
             values[10] = 1;
             values[13] = 1;
