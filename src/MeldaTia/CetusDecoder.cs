@@ -141,11 +141,12 @@ namespace MeldaTia
         /// Reads BSetATS's frame order (upload cycle, time point short, short read interval, EPRI,
         /// LMI, mode, SMI, sub-mode, start AM, end AM, start PM, end PM) and returns mode, sub-mode,
         /// start AM, end AM, start PM, end PM, upload cycle, time point short, short read interval,
-        /// EPRI, LMI, SMI.
+        /// EPRI, LMI, SMI. BSetATS sends the mode's combo index plus one, so the mode comes back as
+        /// the byte less one.
         /// </summary>
         public (int, int, int, int, int, int, int, int, int, int, int, int) ATSettings(string field)
         {
-            return (Byte(field, 5), Byte(field, 7), Byte(field, 8), Byte(field, 9), Byte(field, 10), Byte(field, 11),
+            return (Byte(field, 5) - 1, Byte(field, 7), Byte(field, 8), Byte(field, 9), Byte(field, 10), Byte(field, 11),
                     Byte(field, 0), Byte(field, 1), Byte(field, 2), Byte(field, 3), Byte(field, 4), Byte(field, 6));
         }
 

@@ -46,14 +46,14 @@ namespace MeldaTia.Tests
         public void ParameterBlockReply()
         {
             string parameters = string.Concat(Enumerable.Range(1, 23).Select(i => i.ToString("X2") + "0000"));
-            parameters = parameters.Substring(0, 48) + "390500" + parameters.Substring(54, 78) + "563412";
+            parameters = parameters.Substring(0, 42) + "390500" + parameters.Substring(48, 84) + "563412";
             string reply = Frame("6810" + "12345678" + "001111" + "9A" + "48" + "9A2F" + "36" + parameters);
             Assert.Equal(170, reply.Length);
 
             Assert.Equal(1f, decoder.ReadMemoryParameter(reply.Substring(28, 6)));
             Assert.Equal(2f, decoder.ReadMemoryParameter(reply.Substring(34, 6)));
-            // The startup value, as BSetStartupValue writes it: low byte first.
-            Assert.Equal(1337f, decoder.ReadMemoryParameter(reply.Substring(76, 6)));
+            // The startup value (DataId9), as BSetStartupValue writes it: low byte first.
+            Assert.Equal(1337f, decoder.ReadMemoryParameter(reply.Substring(70, 6)));
             Assert.Equal(0x123456, decoder.ReadMemoryParameter(reply.Substring(160, 6)));
             Assert.Equal("16", decoder.EndBit(reply.Substring(168, 2)));
         }
@@ -106,8 +106,9 @@ namespace MeldaTia.Tests
         public void AtsSettingsReplyIsReorderedForTheReader()
         {
             // BSetATS's frame order: upload cycle, time point short, short read interval, EPRI,
-            // LMI, mode, SMI, sub-mode, start AM, end AM, start PM, end PM.
-            string reply = Frame("684811111111001111" + "95" + "0F" + "8879" + "00" + "0A0B0C0D0E020F0105111317");
+            // LMI, mode, SMI, sub-mode, start AM, end AM, start PM, end PM. Mode 03 is the third
+            // combo entry, index 2.
+            string reply = Frame("684811111111001111" + "95" + "0F" + "8879" + "00" + "0A0B0C0D0E030F0105111317");
             Assert.Equal(56, reply.Length);
 
             Assert.Equal((2, 1, 5, 17, 19, 23, 10, 11, 12, 13, 14, 15), decoder.ATSettings(reply.Substring(28, 24)));
