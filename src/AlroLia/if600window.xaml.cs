@@ -34,7 +34,7 @@ namespace AlroLia
 
         /// <summary>
         /// This is the write buffer for FC16 and FC06 writes. BSetFWtotalizer fills only the first
-        /// four slots.
+        /// two slots.
         /// </summary>
         short[] WriteValues = new short[100];
 
@@ -600,7 +600,8 @@ namespace AlroLia
                 //Open the port
                 if (ModBus1.Open(COMPort.SelectedItem.ToString(), Convert.ToInt32(ComBaud.SelectedItem.ToString()), 8, (System.IO.Ports.Parity)(ComParity.SelectedIndex), StopBits.One))
                 {
-                    // The timer starts only after Open returns true.
+                    // The timer starts only after Open returns true, with the error count cleared.
+                    MODBUSErrorCount = 0;
                     TModBus.Start();
                     //Button effect is set
 
@@ -631,6 +632,13 @@ namespace AlroLia
 
         private void PollFunction()
         {
+            // While the Slave ID box holds no address from 0 to 255, the tick sends nothing and a
+            // pending write stays queued.
+            if (!Byte.TryParse(TBSlaveID.Text, out _))
+            {
+                return;
+            }
+
             // A pending write is checked before ModbusStatus, so it is sent even while refreshing
             // is paused. The flag is cleared whatever the result, so a failed write is not
             // retried; it only counts toward the error limit.
@@ -638,6 +646,11 @@ namespace AlroLia
             {
                 SetModbusData();
                 ModbusWriteFlag = 0;
+                // A write that reached the error limit has stopped polling and closed the port.
+                if (!TModBus.IsEnabled)
+                {
+                    return;
+                }
             }
 
 
@@ -659,8 +672,8 @@ namespace AlroLia
                         {
                             MODBUSErrorCount++;
                             // The counter is shared by reads and writes and is reset by any
-                            // success. Polling therefore stops after 11 consecutive failed
-                            // transfers, about 2.2 s at one transfer per 200 ms tick.
+                            // success and by Start. Polling therefore stops after 11 consecutive
+                            // failed transfers, about 2.2 s at one transfer per 200 ms tick.
                             if (MODBUSErrorCount > 10)
                             {
                                 string NewMessage;
@@ -1051,7 +1064,7 @@ namespace AlroLia
             // Int32.TryParse accepts only whole numbers in int range, with an optional sign and
             // surrounding spaces. A refreshed total such as "123.5" fails and shows the message
             // below. A negative value parses and is sent as its two's-complement bytes, e.g. -1
-            // puts 0xFF in all four slots.
+            // puts 0xFFFF in both slots.
             if (Int32.TryParse(textBox.Text, out number))
             {
                 // Valid integer input
@@ -1059,12 +1072,10 @@ namespace AlroLia
 
                 // BitConverter gives the int's bytes least significant first on the little-endian
                 // platforms .NET Framework runs on, so they are stored here most significant
-                // first, one byte per slot. Example: 1000 is 0x000003E8, giving slots 0x00, 0x00,
-                // 0x03, 0xE8.
-                WriteValues[0] = byteArray[3];
-                WriteValues[1] = byteArray[2];
-                WriteValues[2] = byteArray[1];
-                WriteValues[3] = byteArray[0];
+                // first, two bytes per slot, one slot per register. Example: 1000 is 0x000003E8,
+                // giving slots 0x0000 and 0x03E8.
+                WriteValues[0] = (short)(byteArray[3] << 8 | byteArray[2]);
+                WriteValues[1] = (short)(byteArray[1] << 8 | byteArray[0]);
 
 
                 // The write is only queued here. The next timer tick sends it before that tick's

@@ -381,7 +381,7 @@ namespace MeldaTia
 
         /// <summary>
         /// Admin mode shows the upload buttons, TBMeterIDSet and all calibration error controls,
-        /// and makes EndBtn clickable.
+        /// and makes BMeterIDSet clickable again after UserAccess greyed it out.
         /// </summary>
         public void AdminAccess()
         {
@@ -392,9 +392,9 @@ namespace MeldaTia
             TBLMeterIDSet.Visibility = Visibility.Hidden;
             TBMeterIDSet.Visibility = Visibility.Visible;
 
-            EndBtn.Background = new SolidColorBrush(Color.FromArgb(255, 84, 90, 98));
-            EndBtn.Opacity = 1.0;
-            EndBtn.IsHitTestVisible = true;
+            BMeterIDSet.Background = new SolidColorBrush(Color.FromArgb(255, 5, 19, 35));
+            BMeterIDSet.Opacity = 1.0;
+            BMeterIDSet.IsHitTestVisible = true;
             GBCalibrationSettings.Visibility = Visibility.Visible;
             BReadForwardError.Visibility = Visibility.Visible;
             BSetForwardError.Visibility = Visibility.Visible;
@@ -622,10 +622,11 @@ namespace MeldaTia
                     // The baud rate comes from the selected string, e.g. "9600" becomes 9600. A
                     // missing selection or unparsable text throws, and the catch reports it.
                     port.BaudRate = Convert.ToInt32(ComBaud.SelectedItem.ToString());
-                    // Data bits and stop bits are set here to 8 and One, the same values
-                    // InitialComm shows as defaults.
-                    port.DataBits = 8;
-                    port.StopBits = StopBits.One;
+                    // Data bits and stop bits come from the boxes InitialComm fills (defaults 8 and
+                    // One). A non-numeric data bits box or the None stop bits item throws, and the
+                    // catch reports it.
+                    port.DataBits = Convert.ToInt32(TBDataBits.Text);
+                    port.StopBits = (StopBits)Enum.Parse(typeof(StopBits), CBStopBits.SelectedItem.ToString());
 
                     if (port.IsOpen == true)
                     {

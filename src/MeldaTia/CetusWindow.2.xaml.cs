@@ -105,10 +105,9 @@ namespace MeldaTia
             string midMsg = "040AA01500";
 
             DateTime dt = DateTime.Now;
-            // SelectedDate.Value is read before the sync check, so the picker needs a selected
-            // date even when the PC clock is used. With no date selected, Value throws
-            // InvalidOperationException.
-            DateTime userDT = DatePicker.SelectedDate.Value;
+            // The picker's date is read only when the PC clock is not used, so sync needs no
+            // selected date.
+            DateTime userDT;
             string year = "";
             string yearU = "";
             string yearL = "";
@@ -133,6 +132,13 @@ namespace MeldaTia
             }
             else 
             {
+                if (DatePicker.SelectedDate == null)
+                {
+                    System.Windows.MessageBox.Show("Please Select a Date", "Error",
+                                MessageBoxButton.OK, MessageBoxImage.Hand);
+                    return;
+                }
+                userDT = DatePicker.SelectedDate.Value;
                 year = userDT.Year.ToString();
                 yearU = year.Substring(0, 2);
                 yearL = year.Substring(2, 2);
@@ -183,13 +189,19 @@ namespace MeldaTia
         {
             string beginningMsg = "3C0F901F";
 
-            // TBReverseSet and TBForwardSet must hold integers in int range. int.Parse throws
-            // otherwise, and nothing in this handler catches it.
-            int reverse = int.Parse(TBReverseSet.Text);
+            // TBReverseSet and TBForwardSet must hold integers in int range. Otherwise nothing is
+            // sent and the integer-input message is shown.
+            int reverse;
+            int forward;
+            if (!int.TryParse(TBReverseSet.Text, out reverse) || !int.TryParse(TBForwardSet.Text, out forward))
+            {
+                System.Windows.MessageBox.Show("Please Input Only Integers", "Error",
+                            MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             string reverseString = DecimalToHex(reverse);
             if (reverseString.Length < 10) reverseString = new string('0', 10 - reverseString.Length) + reverseString;
             
-            int forward = int.Parse(TBForwardSet.Text);
             string forwardString = DecimalToHex(forward);
             if (forwardString.Length < 16) forwardString = new string('0', 16 - forwardString.Length) + forwardString;
 
@@ -221,8 +233,8 @@ namespace MeldaTia
         /// <summary>
         /// Sends the read request, then converts whatever the four raw boxes hold once the send
         /// call returns. An empty or non-numeric raw box makes CalibrationConvert throw
-        /// ArgumentException out of this handler. Any converted boxes after that one keep their old
-        /// text.
+        /// ArgumentException, which is swallowed here. That converted box and any after it keep
+        /// their old text.
         /// </summary>
         private void BReadForwardError_Click(object sender, RoutedEventArgs e)
         {
@@ -230,10 +242,16 @@ namespace MeldaTia
             string withEscapes = MeterIDSetInMessage(addressMsg);
             LParaSendData.Content = "Sending Data: " + withEscapes;
             LoRaWanCommunication(withEscapes);
-            TBForwardErrConverted1.Text = CalibrationConvert(TBFwErr1.Text).ToString();
-            TBForwardErrConverted2.Text = CalibrationConvert(TBFwErr2.Text).ToString();
-            TBForwardErrConverted3.Text = CalibrationConvert(TBFwErr3.Text).ToString();
-            TBForwardErrConverted4.Text = CalibrationConvert(TBFwErr4.Text).ToString();
+            try
+            {
+                TBForwardErrConverted1.Text = CalibrationConvert(TBFwErr1.Text).ToString();
+                TBForwardErrConverted2.Text = CalibrationConvert(TBFwErr2.Text).ToString();
+                TBForwardErrConverted3.Text = CalibrationConvert(TBFwErr3.Text).ToString();
+                TBForwardErrConverted4.Text = CalibrationConvert(TBFwErr4.Text).ToString();
+            }
+            catch (ArgumentException)
+            {
+            }
         }
 
         /// <summary>
@@ -317,10 +335,16 @@ namespace MeldaTia
             string withEscapes = MeterIDSetInMessage(addressMsg);
             LParaSendData.Content = "Sending Data: " + withEscapes;
             LoRaWanCommunication(withEscapes);
-            TBRevErrConverted1.Text = CalibrationConvert(TBRevErr1.Text).ToString();
-            TBRevErrConverted2.Text = CalibrationConvert(TBRevErr2.Text).ToString();
-            TBRevErrConverted3.Text = CalibrationConvert(TBRevErr3.Text).ToString();
-            TBRevErrConverted4.Text = CalibrationConvert(TBRevErr4.Text).ToString();
+            try
+            {
+                TBRevErrConverted1.Text = CalibrationConvert(TBRevErr1.Text).ToString();
+                TBRevErrConverted2.Text = CalibrationConvert(TBRevErr2.Text).ToString();
+                TBRevErrConverted3.Text = CalibrationConvert(TBRevErr3.Text).ToString();
+                TBRevErrConverted4.Text = CalibrationConvert(TBRevErr4.Text).ToString();
+            }
+            catch (ArgumentException)
+            {
+            }
         }
 
         /// <summary>

@@ -35,9 +35,14 @@ namespace MeldaTia
         {
             string msgHead = "E10490A7"; // Header message
 
-            // int.Parse throws on empty or non-numeric text, and nothing here catches it, so the
-            // click ends before any message is built.
-            int decimalNumber = int.Parse(TBSetStartupValue.Text);
+            // Empty or non-numeric text sends nothing and shows the integer-input message.
+            int decimalNumber;
+            if (!int.TryParse(TBSetStartupValue.Text, out decimalNumber))
+            {
+                System.Windows.MessageBox.Show("Please Input Only Integers", "Error",
+                            MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             string hexNumber = DecimalToHex(decimalNumber);
 
             string msgBody = "";
@@ -209,9 +214,7 @@ namespace MeldaTia
         {
 
             string msgHead = "7B89002C3030303030303030303030"; // Header message
-            // The NB and ATS set commands use this same command body, so only the data field tells
-            // them apart.
-            string msgBody = "684811111111001111150F877800"; // Command data body
+            string msgBody = "684811111111001111150F857800"; // Command data body
 
             // Concatenate all fields
             int CBGPSUploadValue = int.Parse(CBGPSUpload.Text);
@@ -490,55 +493,55 @@ namespace MeldaTia
         /// </summary>
         private void UpdateOrInsertProperties()
         {
-            string meterID = CleanseData(TBMeterID.Text);
-            // Every number is parsed before the try block, using float.Parse with the current
-            // culture. An empty box, a lone "-" or ".", or a value with another culture's decimal
-            // separator therefore throws out of this method without reaching the error dialog
-            // below, and nothing is written.
-            float instantFlowRate = float.Parse(TBInstantFlowRate.Text);
-            string instantFlowRateUnit = CleanseData(TBInstantFlowUnit.Text);
-            float forwardVolume = float.Parse(TBForwardVolume.Text);
-            string forwardVolumeUnit = CleanseData(TBForwardUnit.Text);
-            float reverseVolume = float.Parse(TBReverseVolume.Text);
-            string reverseVolumeUnit = CleanseData(TBReverseUnit.Text);
-            float netVolume = float.Parse(TBNetVolume.Text);
-            string NetUnit = CleanseData(TBNetUnit.Text);
-            float Voltage = float.Parse(TBVoltage.Text);
-            string systemStatus = CleanseData(TBSystemStatus.Text);
-            float Flow1 = float.Parse(TBFlow1.Text);
-            float Flow2 = float.Parse(TBFlow2.Text);
-            float Flow3 = float.Parse(TBFlow3.Text);
-            float Flow4 = float.Parse(TBFlow4.Text);
-            float T1comp = float.Parse(TBT1Com.Text);
-            float T2comp = float.Parse(TBT2Com.Text);
-            float TempX1 = float.Parse(TBTempX1.Text);
-            float StartupValue = float.Parse(TBStValue.Text);
-            float CurrentValue = float.Parse(TBCurrValue.Text);
-            float TempX4 = float.Parse(TBTempX4.Text);
-            float TempX5 = float.Parse(TBTempX5.Text);
-            float CheckTime = float.Parse(TBCheckTime.Text);
-            float Correction = float.Parse(TBCorrection.Text);
-            float KWH = float.Parse(TBKWHGJ.Text);
-            float Slope = float.Parse(TBSlope.Text);
-            float StartupFlow = float.Parse(TBStartupFlow.Text);
-            float Caliber = float.Parse(TBCaliber.Text);
-            float Version = float.Parse(TBVersion.Text);
-            float Divid1 = float.Parse(TBDivid1.Text);
-            float Divid2 = float.Parse(TBDivid2.Text);
-            float Divid3 = float.Parse(TBDivid3.Text);
-            float DisplayUnit = float.Parse(TBDisplayUnit.Text);
-            float SleepTime = float.Parse(TBSleepTime.Text);
-            float ForwardErrconverted1 = float.Parse(TBForwardErrConverted1.Text);
-            float ForwardErrconverted2 = float.Parse(TBForwardErrConverted2.Text);
-            float ForwardErrconverted3 = float.Parse(TBForwardErrConverted3.Text);
-            float ForwardErrconverted4 = float.Parse(TBForwardErrConverted4.Text);
-            float RevErrconverted1 = float.Parse(TBRevErrConverted1.Text);
-            float RevErrconverted2 = float.Parse(TBRevErrConverted2.Text);
-            float RevErrconverted3 = float.Parse(TBRevErrConverted3.Text);
-            float RevErrconverted4 = float.Parse(TBRevErrConverted4.Text);
-
             try
             {
+                string meterID = CleanseData(TBMeterID.Text);
+                // Every number is parsed inside the try block, using float.Parse with the
+                // current culture. An empty box, a lone "-" or ".", or a value with another
+                // culture's decimal separator therefore ends in the error dialog below, and
+                // nothing is written.
+                float instantFlowRate = float.Parse(TBInstantFlowRate.Text);
+                string instantFlowRateUnit = CleanseData(TBInstantFlowUnit.Text);
+                float forwardVolume = float.Parse(TBForwardVolume.Text);
+                string forwardVolumeUnit = CleanseData(TBForwardUnit.Text);
+                float reverseVolume = float.Parse(TBReverseVolume.Text);
+                string reverseVolumeUnit = CleanseData(TBReverseUnit.Text);
+                float netVolume = float.Parse(TBNetVolume.Text);
+                string NetUnit = CleanseData(TBNetUnit.Text);
+                float Voltage = float.Parse(TBVoltage.Text);
+                string systemStatus = CleanseData(TBSystemStatus.Text);
+                float Flow1 = float.Parse(TBFlow1.Text);
+                float Flow2 = float.Parse(TBFlow2.Text);
+                float Flow3 = float.Parse(TBFlow3.Text);
+                float Flow4 = float.Parse(TBFlow4.Text);
+                float T1comp = float.Parse(TBT1Com.Text);
+                float T2comp = float.Parse(TBT2Com.Text);
+                float TempX1 = float.Parse(TBTempX1.Text);
+                float StartupValue = float.Parse(TBStValue.Text);
+                float CurrentValue = float.Parse(TBCurrValue.Text);
+                float TempX4 = float.Parse(TBTempX4.Text);
+                float TempX5 = float.Parse(TBTempX5.Text);
+                float CheckTime = float.Parse(TBCheckTime.Text);
+                float Correction = float.Parse(TBCorrection.Text);
+                float KWH = float.Parse(TBKWHGJ.Text);
+                float Slope = float.Parse(TBSlope.Text);
+                float StartupFlow = float.Parse(TBStartupFlow.Text);
+                float Caliber = float.Parse(TBCaliber.Text);
+                float Version = float.Parse(TBVersion.Text);
+                float Divid1 = float.Parse(TBDivid1.Text);
+                float Divid2 = float.Parse(TBDivid2.Text);
+                float Divid3 = float.Parse(TBDivid3.Text);
+                float DisplayUnit = float.Parse(TBDisplayUnit.Text);
+                float SleepTime = float.Parse(TBSleepTime.Text);
+                float ForwardErrconverted1 = float.Parse(TBForwardErrConverted1.Text);
+                float ForwardErrconverted2 = float.Parse(TBForwardErrConverted2.Text);
+                float ForwardErrconverted3 = float.Parse(TBForwardErrConverted3.Text);
+                float ForwardErrconverted4 = float.Parse(TBForwardErrConverted4.Text);
+                float RevErrconverted1 = float.Parse(TBRevErrConverted1.Text);
+                float RevErrconverted2 = float.Parse(TBRevErrConverted2.Text);
+                float RevErrconverted3 = float.Parse(TBRevErrConverted3.Text);
+                float RevErrconverted4 = float.Parse(TBRevErrConverted4.Text);
+
                 // Disposal closes the connection on every path, including when a query throws into
                 // the catch below.
                 using (NpgsqlConnection conn = new NpgsqlConnection(connstring))
@@ -671,8 +674,8 @@ namespace MeldaTia
             }
             catch (Exception error)
             {
-                // Failures from opening the connection, counting, updating or inserting all end
-                // here, and only the exception message is shown.
+                // Failures from parsing, opening the connection, counting, updating or inserting
+                // all end here, and only the exception message is shown.
                 MessageBox.Show("Error: " + error.Message, "Database Update Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

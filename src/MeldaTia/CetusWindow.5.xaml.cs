@@ -30,6 +30,11 @@ namespace MeldaTia
         /// Static: shared by every CetusWindow instance.
         /// </summary>
         static StringBuilder hexStringBuilder = new StringBuilder();
+        /// <summary>
+        /// Taken by DataReceivedHandler while it appends and by the UI thread while it reads or
+        /// replaces hexStringBuilder.
+        /// </summary>
+        static readonly object hexStringLock = new object();
         static StringBuilder SendingMessage = new StringBuilder();
     }
 }

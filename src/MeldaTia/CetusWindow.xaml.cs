@@ -35,6 +35,8 @@ namespace MeldaTia
             InitialComm();
             InitialTimer();
             InitialParameter();
+            // Subscribed once; the handler stays with the port when it is closed and opened again.
+            port.DataReceived += new SerialDataReceivedEventHandler(DataReceivedHandler);
         }
 
         string connstring = System.Environment.GetEnvironmentVariable("IOT_DB_CONNECTION") ?? string.Format("Server={0};Port={1};User Id={2};Password={3};Database={4};", "203.0.113.10", "5432", "postgres", "<password>", "iot_db_development");

@@ -72,8 +72,7 @@ namespace Modbus
         }
 
         /// <summary>
-        /// Function 16, write multiple registers. Each slot of values holds one byte, most
-        /// significant first, so the data bytes are values[0] to values[2 × registers − 1].
+        /// Function 16, write multiple registers: values[i] goes to register start + i.
         /// </summary>
         public bool SendFc16(byte address, ushort start, ushort registers, short[] values)
         {
@@ -85,9 +84,10 @@ namespace Modbus
             request[4] = (byte)(registers >> 8);
             request[5] = (byte)registers;
             request[6] = (byte)(2 * registers);
-            for (int i = 0; i < 2 * registers; i++)
+            for (int i = 0; i < registers; i++)
             {
-                request[7 + i] = (byte)values[i];
+                request[7 + 2 * i] = (byte)(values[i] >> 8);
+                request[8 + 2 * i] = (byte)values[i];
             }
             byte[] response = new byte[8];
             return Exchange(request, response) && Echoed(request, response);

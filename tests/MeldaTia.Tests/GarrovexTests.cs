@@ -23,10 +23,10 @@ namespace MeldaTia.Tests
             ushort[] values = new ushort[56];
             PutFloat(values, 0, 12.5f);
             values[2] = 5;
-            // BSetFWtotalizer_Click's slots for 1000, two bytes a register, as SendFc16 sends them.
-            short[] slots = { 0x00, 0x00, 0x03, 0xE8 };
-            values[3] = (ushort)((byte)slots[0] << 8 | (byte)slots[1]);
-            values[4] = (ushort)((byte)slots[2] << 8 | (byte)slots[3]);
+            // BSetFWtotalizer_Click's slots for 1000, one a register, as SendFc16 sends them.
+            short[] slots = { 0x0000, 0x03E8 };
+            values[3] = (ushort)slots[0];
+            values[4] = (ushort)slots[1];
             values[5] = 1;
             values[6] = 1;
             values[8] = 1;
