@@ -16,7 +16,7 @@ using System.Security.Cryptography;
 namespace MeldaTia
 {
     /// <summary>
-    /// CetusWindow
+    /// CetusWindow's tab highlighting, sign-in, access levels and serial port setup.
     /// </summary>
     public partial class CetusWindow : Window
     {

@@ -7,7 +7,7 @@ using Npgsql;
 namespace MeldaTia
 {
     /// <summary>
-    /// Interaction logic for CetusWindow.xaml
+    /// CetusWindow's meter commands, wireless collector settings and property upload.
     /// </summary>
     public partial class CetusWindow : Window
     {

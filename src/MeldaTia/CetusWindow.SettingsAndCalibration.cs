@@ -15,9 +15,9 @@ using Npgsql;
 namespace MeldaTia
 {
     /// <summary>
-    /// Interaction logic for CetusWindow.xaml
+    /// CetusWindow's display commands, meter settings (ID, clock, totalizer) and calibration
+    /// boxes.
     /// </summary>
-    /// 
     public partial class CetusWindow : Window
     {
         private void BDisT1_Click(object sender, RoutedEventArgs e)
