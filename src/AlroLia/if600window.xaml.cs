@@ -111,7 +111,7 @@ namespace AlroLia
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Login1 uses this connection, so it is created when the window loads and opened again
+            // Login uses this connection, so it is created when the window loads and opened again
             // on each login attempt.
             conn = new NpgsqlConnection(connstring);
         }
@@ -357,7 +357,7 @@ namespace AlroLia
             }
         }
 
-        private void Login1()
+        private void Login()
         {
             // Any exception on the database path falls through to the local user store with the
             // same username and password. That includes an unreachable server or a result that
@@ -394,7 +394,7 @@ namespace AlroLia
         // Ãèàíèå íà êíîïêó BLogin-User Login
         private void BLogin_Click(object sender, RoutedEventArgs e)
         {
-            Login1();
+            Login();
         }
 
         private void TBHelp_MouseDown(object sender, MouseButtonEventArgs e)
@@ -407,7 +407,7 @@ namespace AlroLia
         {
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             // Tab from a password box returns to the user name instead of moving on to the
             // buttons.
@@ -424,7 +424,7 @@ namespace AlroLia
         {
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             if (e.Key == Key.Tab)
             {
@@ -440,7 +440,7 @@ namespace AlroLia
 
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             if (e.Key == Key.Tab)
             {
@@ -524,7 +524,7 @@ namespace AlroLia
         //Automatic input password synchronized to the password mask and invisible version of the content
         private void PasswordTextChanged(object sender, TextChangedEventArgs e)
         {
-            // This keeps the PasswordBox in step with the plain text box, so Login1 can always
+            // This keeps the PasswordBox in step with the plain text box, so Login can always
             // read TBPassword.Password whichever box is visible.
             TBPassword.Password = TBPasswordshow.Text;
         }

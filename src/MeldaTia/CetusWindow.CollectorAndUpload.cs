@@ -687,7 +687,7 @@ namespace MeldaTia
             UpdateOrInsertProperties(); 
         }
 
-        private void BReadForwardError_Copy_Click(object sender, RoutedEventArgs e)
+        private void BCalUpload_Click(object sender, RoutedEventArgs e)
         {
             UpdateOrInsertProperties();
         }

@@ -225,8 +225,8 @@ namespace MeldaTia
 
                         // Characters 38–47 (bytes 19–23) are passed to ReverseFlow and shown in the
                         // reverse boxes.
-                        string ForwardFlowData = hexStringBuilder.ToString().Substring(38, 10);
-                        var (ReverseDecoded, ReverseUnitDecoded) = DecodeCetusData.ReverseFlow(ForwardFlowData);
+                        string ReverseFlowData = hexStringBuilder.ToString().Substring(38, 10);
+                        var (ReverseDecoded, ReverseUnitDecoded) = DecodeCetusData.ReverseFlow(ReverseFlowData);
                         float reverseValue = ReverseDecoded;
                         TBReverseVolume.Text = ReverseDecoded.ToString();
                         TBReverseSet.Text = ReverseDecoded.ToString();

@@ -270,8 +270,7 @@ namespace MeldaTia
         internal Label LFK3 = new Label();
         internal Label LFK4 = new Label();
         /// <summary>
-        /// Its Click goes to BReadForwardError_Copy_Click, a handler separate from
-        /// BReadForwardError_Click.
+        /// Its Click runs the same upload as BMUpload on the measurements tab.
         /// </summary>
         internal Button BCalUpload = new Button();
         /// <summary>
@@ -645,7 +644,7 @@ namespace MeldaTia
             BEmptyOper.Click += BEmptyOper_Click;
             BClearBattery.Click += BClearBattery_Click;
             BClearAmper.Click += BClearAmper_Click;
-            BCalUpload.Click += BReadForwardError_Copy_Click;
+            BCalUpload.Click += BCalUpload_Click;
             BPropEditorGPRSC.Click += BMGPRSCollector_Click;
             BUserModeEdit.Click += BUserModeEdit_Click;
             ChBTimeSync.Checked += ChBTimeSync_Checked;

@@ -90,9 +90,9 @@ namespace MeldaTia
             string meterIDMsg = TBMeterIDSet.Text;
             string endMsg = "001111";
             string lastMsg = startMsg + meterIDMsg + endMsg;
-            string withEscapes = MeterIDSetInMessage(lastMsg);
-            LParaSendData.Content = "Sending Data: " + withEscapes;
-            LoRaWanCommunication(withEscapes);
+            string sendMsg = MeterIDSetInMessage(lastMsg);
+            LParaSendData.Content = "Sending Data: " + sendMsg;
+            LoRaWanCommunication(sendMsg);
         }
 
         /// <summary>
@@ -172,9 +172,9 @@ namespace MeldaTia
             // digits.
             string lastMsg = midMsg + secondsMsg + minutesMsg + hoursMsg + dayMsg + monthMsg + yearL + yearU;
 
-            string withEscapes = MeterIDSetInMessage(lastMsg);
-            LParaSendData.Content = "Sending Data: " + withEscapes;
-            LoRaWanCommunication(withEscapes);
+            string sendMsg = MeterIDSetInMessage(lastMsg);
+            LParaSendData.Content = "Sending Data: " + sendMsg;
+            LoRaWanCommunication(sendMsg);
         }
 
 
@@ -206,9 +206,9 @@ namespace MeldaTia
             if (forwardString.Length < 16) forwardString = new string('0', 16 - forwardString.Length) + forwardString;
 
             string message = beginningMsg + reverseString + forwardString;
-            string withEscapes = MeterIDSetInMessage(message);
-            LParaSendData.Content = "Sending Data: " + withEscapes;
-            LoRaWanCommunication(withEscapes);
+            string sendMsg = MeterIDSetInMessage(message);
+            LParaSendData.Content = "Sending Data: " + sendMsg;
+            LoRaWanCommunication(sendMsg);
         }
 
         /// <summary>
@@ -239,9 +239,9 @@ namespace MeldaTia
         private void BReadForwardError_Click(object sender, RoutedEventArgs e)
         {
             addressMsg = "3603912F00";
-            string withEscapes = MeterIDSetInMessage(addressMsg);
-            LParaSendData.Content = "Sending Data: " + withEscapes;
-            LoRaWanCommunication(withEscapes);
+            string sendMsg = MeterIDSetInMessage(addressMsg);
+            LParaSendData.Content = "Sending Data: " + sendMsg;
+            LoRaWanCommunication(sendMsg);
             try
             {
                 TBForwardErrConverted1.Text = CalibrationConvert(TBFwErr1.Text).ToString();
@@ -307,10 +307,10 @@ namespace MeldaTia
                 // 16 hex digits follow the header, four per value, in box order 1 to 4.
                 string end = msg + convStr1 + convStr2 + convStr3 + convStr4;
 
-                string withEscapes = MeterIDSetInMessage(end);
-                LParaSendData.Content = "Sending Data: " + withEscapes;
-                LoRaWanCommunication(withEscapes);
-                LoRaWanCommunication(withEscapes);
+                string sendMsg = MeterIDSetInMessage(end);
+                LParaSendData.Content = "Sending Data: " + sendMsg;
+                LoRaWanCommunication(sendMsg);
+                LoRaWanCommunication(sendMsg);
             }
             catch (Exception)
             {
@@ -332,9 +332,9 @@ namespace MeldaTia
         private void BReadReverseError_Click(object sender, RoutedEventArgs e)
         {
             addressMsg = "3603923F00";
-            string withEscapes = MeterIDSetInMessage(addressMsg);
-            LParaSendData.Content = "Sending Data: " + withEscapes;
-            LoRaWanCommunication(withEscapes);
+            string sendMsg = MeterIDSetInMessage(addressMsg);
+            LParaSendData.Content = "Sending Data: " + sendMsg;
+            LoRaWanCommunication(sendMsg);
             try
             {
                 TBRevErrConverted1.Text = CalibrationConvert(TBRevErr1.Text).ToString();
@@ -394,10 +394,10 @@ namespace MeldaTia
 
                 string end = msg + convStr1 + convStr2 + convStr3 + convStr4;
 
-                string withEscapes = MeterIDSetInMessage(end);
-                LParaSendData.Content = "Sending Data: " + withEscapes;
-                LoRaWanCommunication(withEscapes);
-                LoRaWanCommunication(withEscapes);
+                string sendMsg = MeterIDSetInMessage(end);
+                LParaSendData.Content = "Sending Data: " + sendMsg;
+                LoRaWanCommunication(sendMsg);
+                LoRaWanCommunication(sendMsg);
             }
             catch (Exception)
             {

@@ -209,7 +209,7 @@ namespace MeldaTia
             }
         }
 
-        private void Login1()
+        private void Login()
         {
             try
             {
@@ -246,7 +246,7 @@ namespace MeldaTia
 
         private void BLogin_Click(object sender, RoutedEventArgs e)
         {
-            Login1();
+            Login();
         }
 
         private void TBHelp_MouseDown(object sender, MouseButtonEventArgs e)
@@ -260,7 +260,7 @@ namespace MeldaTia
             // three fields.
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             if (e.Key == Key.Tab)
             {
@@ -276,7 +276,7 @@ namespace MeldaTia
         {
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             if (e.Key == Key.Tab)
             {
@@ -290,7 +290,7 @@ namespace MeldaTia
         {
             if (e.Key == Key.Return)
             {
-                Login1();
+                Login();
             }
             if (e.Key == Key.Tab)
             {
@@ -373,7 +373,7 @@ namespace MeldaTia
 
         private void PasswordTextChanged(object sender, TextChangedEventArgs e)
         {
-            // Login1 reads only TBPassword.Password, so each keystroke in the plain-text box is
+            // Login reads only TBPassword.Password, so each keystroke in the plain-text box is
             // copied back while it is shown. Without this, signing in from the visible box would
             // send the old masked value.
             TBPassword.Password = TBPasswordshow.Text;
