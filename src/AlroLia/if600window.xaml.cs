@@ -782,15 +782,6 @@ namespace AlroLia
 
                 + GARROVEX.Flow_Datalog_Settime.Sencond.ToString().PadLeft(2, '0');
             TBMeterTime.Text = RecordTime;
-
-            string RecordTime1 = GARROVEX.Flow_Datalog_Settime.Hour.ToString().PadLeft(2, '0') + " : "
-                + GARROVEX.Flow_Datalog_Settime.Minute.ToString().PadLeft(2, '0');
-
-
-            string RecordTime2 = GARROVEX.Flow_Datalog_Settime.Year.ToString() + " : "
-                + GARROVEX.Flow_Datalog_Settime.Month.ToString() + " : "
-                + GARROVEX.Flow_Datalog_Settime.Day.ToString();
-
         }
 
         private void SetModbusData()
@@ -942,7 +933,7 @@ namespace AlroLia
             TModBus.Tick += TModBus_Tick;
             // The interval is set only here, so editing Sample Rate later does not change it.
             // "200" gives 5 ticks per second.
-            TModBus.Interval = TimeSpan.FromMilliseconds(Convert.ToInt32(TBSampleRate.Text.ToString()));
+            TModBus.Interval = TimeSpan.FromMilliseconds(Convert.ToInt32(TBSampleRate.Text));
         }
 
         //Socket-reading function
@@ -991,52 +982,32 @@ namespace AlroLia
             {
                 if (ModbusStatus == 1)
                 {
-                    float tempFloat;
-
-                    tempFloat = GARROVEX.IF_Flow_Data.flow;
-                    TBFlowRate.Text = tempFloat.ToString();
+                    TBFlowRate.Text = GARROVEX.IF_Flow_Data.flow.ToString();
                     // Unit codes index RateUnitIF and TotalUnitIF. A code outside those tables
                     // throws, and the catch below skips the rest of this tick's updates; the next
                     // tick tries again.
                     TBUFlowRate.Text = GARROVEX.RateUnitIF[GARROVEX.IF_Flow_Data.flowUnit];
 
-                    tempFloat = GARROVEX.IF_Flow_Data.forwardTotalFlow;
-                    TBForwardVolume.Text = tempFloat.ToString();
-                    TBFWFlowTotalizer.Text = tempFloat.ToString();// New addition
-                    int TotalUnit = GARROVEX.IF_Flow_Data.forwardTotalUnit;
+                    TBForwardVolume.Text = GARROVEX.IF_Flow_Data.forwardTotalFlow.ToString();
+                    TBFWFlowTotalizer.Text = GARROVEX.IF_Flow_Data.forwardTotalFlow.ToString();
                     TBUForwardVolume.Text = GARROVEX.TotalUnitIF[GARROVEX.IF_Flow_Data.forwardTotalUnit];
 
 
-                    tempFloat = GARROVEX.IF_Flow_Data.reverseTotalFlow;
-                    TBReverseVolume.Text = tempFloat.ToString();
-                    TotalUnit = GARROVEX.IF_Flow_Data.reverseTotalUnit;
+                    TBReverseVolume.Text = GARROVEX.IF_Flow_Data.reverseTotalFlow.ToString();
                     TBUReverseVolume.Text = GARROVEX.TotalUnitIF[GARROVEX.IF_Flow_Data.reverseTotalUnit];
 
 
-                    tempFloat = GARROVEX.IF_Flow_Data.netTotalFlow;
-                    TBNetVolume.Text = tempFloat.ToString();
+                    TBNetVolume.Text = GARROVEX.IF_Flow_Data.netTotalFlow.ToString();
                     TBUNetVolume.Text = GARROVEX.TotalUnitIF[GARROVEX.IF_Flow_Data.reverseTotalUnit];
 
-                    int Exe = GARROVEX.IF_Flow_Data.excitationAlarm;
-                    int Ele = GARROVEX.IF_Flow_Data.electrodeAlarm;
-                    int Empty = GARROVEX.IF_Flow_Data.emptyPipeAlarm;
-                    int Upper = GARROVEX.IF_Flow_Data.upperLimitAlarm;
-                    int Lower = GARROVEX.IF_Flow_Data.lowerLimitAlarm;//
-
-                    //The Immediate flow added at 2022Äê 11Ô 29
-                    tempFloat = GARROVEX.IF_Flow_Data.flowRate;
-                    TBVelocity.Text = tempFloat.ToString();//
-
-                    //percentage flow not used
-                    tempFloat = GARROVEX.IF_Flow_Data.flowPercentage;
+                    //The flow velocity
+                    TBVelocity.Text = GARROVEX.IF_Flow_Data.flowRate.ToString();
 
                     //When using electrical resistance
-                    tempFloat = GARROVEX.IF_Flow_Data.electrodeResistance;
-                    TBMeterConduct.Text = tempFloat.ToString();
+                    TBMeterConduct.Text = GARROVEX.IF_Flow_Data.electrodeResistance.ToString();
 
-                    //Size 2022Äê 11Ô 29Ìí¼Ó
-                    tempFloat = GARROVEX.IF_Flow_Data.meterSize;
-                    TBMeterSize.Text = tempFloat.ToString();
+                    //Size
+                    TBMeterSize.Text = GARROVEX.IF_Flow_Data.meterSize.ToString();
 
                     //Did not add software version
 

@@ -507,7 +507,6 @@ namespace MeldaTia
                 float reverseVolume = float.Parse(TBReverseVolume.Text);
                 string reverseVolumeUnit = CleanseData(TBReverseUnit.Text);
                 float netVolume = float.Parse(TBNetVolume.Text);
-                string NetUnit = CleanseData(TBNetUnit.Text);
                 float Voltage = float.Parse(TBVoltage.Text);
                 string systemStatus = CleanseData(TBSystemStatus.Text);
                 float Flow1 = float.Parse(TBFlow1.Text);

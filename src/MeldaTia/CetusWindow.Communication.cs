@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
@@ -218,31 +217,28 @@ namespace MeldaTia
 
                         string DataId2 = hexStringBuilder.ToString().Substring(28, 10);
                         var (ForwardDecoded, ForwardUnitDecoded) = DecodeCetusData.ForwardFlow(DataId2);
-                        float forwardValue = ForwardDecoded;
                         TBForwardVolume.Text = ForwardDecoded.ToString();
                         TBForwardSet.Text = ForwardDecoded.ToString();
-                        TBForwardUnit.Text = ForwardUnitDecoded.ToString();
+                        TBForwardUnit.Text = ForwardUnitDecoded;
 
                         // Characters 38–47 (bytes 19–23) are passed to ReverseFlow and shown in the
                         // reverse boxes.
                         string ReverseFlowData = hexStringBuilder.ToString().Substring(38, 10);
                         var (ReverseDecoded, ReverseUnitDecoded) = DecodeCetusData.ReverseFlow(ReverseFlowData);
-                        float reverseValue = ReverseDecoded;
                         TBReverseVolume.Text = ReverseDecoded.ToString();
                         TBReverseSet.Text = ReverseDecoded.ToString();
-                        TBReverseUnit.Text = ReverseUnitDecoded.ToString();
+                        TBReverseUnit.Text = ReverseUnitDecoded;
                         // The net volume is forward minus reverse, labelled with the forward unit, for
                         // example 12.5 - 2.0 = 10.5. The reverse unit is not compared, so the
                         // difference is meaningful only when both decoders return the same unit.
-                        float NetVolumeDecoded = forwardValue - reverseValue;
-                        string NetUnitDecoded = ForwardUnitDecoded.ToString();
+                        float NetVolumeDecoded = ForwardDecoded - ReverseDecoded;
                         TBNetVolume.Text = NetVolumeDecoded.ToString();
-                        TBNetUnit.Text = NetUnitDecoded.ToString();
+                        TBNetUnit.Text = ForwardUnitDecoded;
 
                         string DataId5 = hexStringBuilder.ToString().Substring(48, 10);
                         var (InstantaneousFlowDecoded, InstantaneousFlowUnitDecoded) = DecodeCetusData.InstantaneousFlow(DataId5);
                         TBInstantFlowRate.Text = InstantaneousFlowDecoded.ToString();
-                        TBInstantFlowUnit.Text = InstantaneousFlowUnitDecoded.ToString();
+                        TBInstantFlowUnit.Text = InstantaneousFlowUnitDecoded;
 
                         // Characters 58–71 hold 7 bytes that TimeDate splits into year, month, day,
                         // hour, minute and second, joined as "Y-M-D h:m:s".
@@ -507,7 +503,6 @@ namespace MeldaTia
                     // The buffer is replaced so the next command's reply is not appended to this one.
                     // This runs only on the normal path. After a caught exception the old bytes stay
                     // until one of the clear helpers replaces the buffer.
-                    hexStringBuilder = null;
                     hexStringBuilder = new StringBuilder();
                 }
 
@@ -590,7 +585,6 @@ namespace MeldaTia
         /// </summary>
         private string MeterIDSetInMessage(string SpecificMessage)
         {
-            string Messagetobesent = "";
             string subset = "";
             string h = "68";
             string control = "10";   
@@ -601,22 +595,17 @@ namespace MeldaTia
                 control = "54";
                 wirelessKey = false;
             }
-            string MicrochipUniqeID = MeterIDUniq;
             string code = "001111";
-            string spetialMessage = SpecificMessage;
             string checksum = "";
-            string bceB = "16";
+            string endBit = "16";
 
 
             // The order of the pieces is the frame layout. The checksum is taken over exactly this
             // string, so anything inserted here must also be counted in it.
-            subset = h + control + MicrochipUniqeID + code + spetialMessage;
+            subset = h + control + MeterIDUniq + code + SpecificMessage;
 
             checksum = CalculateChecksum(subset);
-            Messagetobesent = subset + checksum + bceB;
-
-
-            return Messagetobesent;
+            return subset + checksum + endBit;
         }
         /// <summary>
         /// The checksum is the sum of all bytes modulo 256, returned as two lowercase hex digits.
@@ -637,17 +626,7 @@ namespace MeldaTia
             // Keeping only the low byte makes any number of bytes fit the one-byte checksum field.
             sum = sum % 256;
 
-            // Only hexSum is returned. The ASCII characters computed below do not affect the
-            // result.
-            string hexSum = string.Format("{0:x2}", sum);
-            int asciiValue1 = int.Parse(hexSum.Substring(0, 1), NumberStyles.HexNumber);
-            int asciiValue2 = int.Parse(hexSum.Substring(1, 1), NumberStyles.HexNumber);
-            asciiValue1 += 48;
-            asciiValue2 += 48;
-            char asciiChar1 = (char)asciiValue1;
-            char asciiChar2 = (char)asciiValue2;
-
-            return hexSum;
+            return string.Format("{0:x2}", sum);
         }
 
 
