@@ -145,21 +145,21 @@ namespace AlroLia
 
         //Definition on the switching between the pages of  UserProfile, Communication Setup, Measurements, Property Editor
 
-        //Ãèàíèå íà êíîïêó íàâèãàöèè-Communication Setupindow 
+        //Navigation button: Communication Setup
         private void BCommunicationSetup_Click(object sender, RoutedEventArgs e)
         {
             TabControl1.SelectedIndex = 1;
 
         }
 
-        //Ãèàíèå íà êíîïêó íàâèãàöèè-Measurements
+        //Navigation button: Measurements
         private void BMeasurements_Click(object sender, RoutedEventArgs e)
         {
             TabControl1.SelectedIndex = 2;
 
         }
 
-        //Ãèàíèå íà êíîïêó íàâèãàöèè-Property Editor
+        //Navigation button: Property Editor
         private void BPropertyEditor_Click(object sender, RoutedEventArgs e)
         {
             TabControl1.SelectedIndex = 3;
@@ -312,7 +312,7 @@ namespace AlroLia
             }
         }
 
-        // Ãèàíèå íà êíîïêó BCommSetupNext-Next
+        // Button BCommSetupNext: Next
         private void BCommSetupNext_Click(object sender, RoutedEventArgs e)
         {
             TabControl1.SelectedIndex = 2;
@@ -391,7 +391,7 @@ namespace AlroLia
                 LoginLogic(result);
             }
         }
-        // Ãèàíèå íà êíîïêó BLogin-User Login
+        // Button BLogin: User Login
         private void BLogin_Click(object sender, RoutedEventArgs e)
         {
             Login();
@@ -485,7 +485,7 @@ namespace AlroLia
             TBPasswordshow.Focus();
             TBPasswordshow.SelectAll();
         }
-        // Ãèàíèå íà êíîïêó BUserModeEdit-Edit user mode
+        // Button BUserModeEdit: Edit user mode
         private void BUserModeEdit_Click(object sender, RoutedEventArgs e)
         {
             TabControl1.SelectedIndex = 0;
@@ -770,7 +770,7 @@ namespace AlroLia
         }
 
         private void GetRecordTime()
-        {   // Öðä¯Ê±¼ä
+        {   // Shows the datalog interval and the meter clock
 
             LMPosition.Content = GARROVEX.Flow_Datalog_Settime.Interval.ToString();
 

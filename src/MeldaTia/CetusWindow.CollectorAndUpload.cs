@@ -293,7 +293,8 @@ namespace MeldaTia
         private void BReSetNewNB_Click(object sender, RoutedEventArgs e)
         {
             // These indexes are positions in each combo box's item list, so reordering or
-            // inserting items in the XAML changes which values count as defaults.
+            // inserting the items that InitialParameter adds changes which values count as
+            // defaults.
             CBGPSUpload.SelectedIndex = 6;
             CBGPSUpTime.SelectedIndex = 6;
             CBGPSCollectInterval.SelectedIndex = 3;
@@ -442,7 +443,7 @@ namespace MeldaTia
         private void BReSetATS_Click(object sender, RoutedEventArgs e)
         {
             // Defaults are item positions, as with the NB reset, so they follow the order of the
-            // items in the XAML.
+            // items that InitialParameter adds.
             CBGPSATSMode.SelectedIndex = 0;
             CBGPSATSSubMode.SelectedIndex = 0;
             CBGPSATSStartam.SelectedIndex = 5;
