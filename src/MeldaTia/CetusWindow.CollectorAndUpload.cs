@@ -149,8 +149,7 @@ namespace MeldaTia
             TBGPRS.Text = "";
             addressMsg = "7B890021303030303030303030303068481111111100111115048677004470167B";
             // Sent as a fixed string without MeterIDSetInMessage, so no meter ID is spliced in.
-            // addressMsg only records the string.
-            LoRaWanCommunication("7B890021303030303030303030303068481111111100111115048677004470167B");
+            LoRaWanCommunication(addressMsg);
         }
 
         private void BSetGPRS_Click(object sender, RoutedEventArgs e)
@@ -207,7 +206,7 @@ namespace MeldaTia
         private void BReadNewNB_Click(object sender, RoutedEventArgs e)
         {
             addressMsg = "7B890021303030303030303030303068481111111100111115048679004472167B";
-            LoRaWanCommunication("7B890021303030303030303030303068481111111100111115048679004472167B");
+            LoRaWanCommunication(addressMsg);
         }
 
         private void BSetNewNB_Click(object sender, RoutedEventArgs e)// Set the parameters of the NB IoT module
@@ -308,7 +307,7 @@ namespace MeldaTia
         private void BReadATS_Click(object sender, RoutedEventArgs e)
         {
             addressMsg = "7B890021303030303030303030303068481111111100111115048879004474167B";
-            LoRaWanCommunication("7B890021303030303030303030303068481111111100111115048879004474167B");
+            LoRaWanCommunication(addressMsg);
         }
 
         private void BSetATS_Click(object sender, RoutedEventArgs e)

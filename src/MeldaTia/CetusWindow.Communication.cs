@@ -823,7 +823,7 @@ namespace MeldaTia
             // addressMsg is set before sending, because LoRaWanCommunication compares it while
             // parsing the reply. The other display buttons below leave addressMsg as it was.
             addressMsg = "6810AAAAAAAAAAAAAA1A039A4F002416";
-            LoRaWanCommunication( "6810AAAAAAAAAAAAAA1A039A4F002416");
+            LoRaWanCommunication(addressMsg);
 
         }
 
